@@ -1,0 +1,51 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class AttackJoystickNew : BaseJoystick
+{
+    protected HeroTank heroTank;
+
+    // Use this for initialization
+    void Start()
+    {
+        heroTank = FindObjectOfType<HeroTank>();
+        base.Start();
+        RefreshTransformAim(Vector2.zero);
+    }
+
+    public override void TouchBegan(PointerEventData data)
+    {
+        OnDrag(data);
+    }
+
+    public override void TouchMoved(PointerEventData data, Vector2 axis)
+    {
+        Vector3 posOnScreen = Camera.main.WorldToScreenPoint(heroTank.transform.position);
+        heroTank.CalculateAngleTower((Vector2)(posOnScreen + centerJoystick.rectTransform.localPosition), false);
+        RefreshTransformAim(axis);
+    }
+
+    public override void TouchEnded(PointerEventData data, Vector3 pos)
+    {
+        Vector3 posOnScreen = Camera.main.WorldToScreenPoint(heroTank.transform.position);
+        if (heroTank.typeBullet == HeroTank.TypeBullets.Curve || heroTank.typeBullet == HeroTank.TypeBullets.FireBall)
+        {
+            heroTank.CalculateAngleTower((Vector2)Camera.main.WorldToScreenPoint(heroTank.transformAim2.position), true);
+        }
+        else
+        {
+            heroTank.CalculateAngleTower((Vector2)(posOnScreen + pos), true);
+        }
+    }
+
+    private void RefreshTransformAim(Vector2 axis)
+    {
+        if (heroTank.typeBullet == HeroTank.TypeBullets.Curve || heroTank.typeBullet == HeroTank.TypeBullets.FireBall)
+        {
+            float magnitude = Mathf.Max(3f, axis.magnitude * 20f);
+            heroTank.transformAim2.localPosition = new Vector3(-magnitude, 0f, 0f);
+        }
+    }
+
+}

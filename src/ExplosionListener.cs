@@ -1,0 +1,7 @@
+using UnityEngine;
+public interface ExplosionListener
+{
+    void ExplosionDamage(int damage);
+
+    Transform transform { get; }
+}

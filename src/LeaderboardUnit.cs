@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LeaderboardUnit : MonoBehaviour {
+
+    public Text Place;
+    public Text Name;
+    public Text Score;
+}

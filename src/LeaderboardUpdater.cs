@@ -1,0 +1,88 @@
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using System.Collections.Generic;
+using GooglePlayGames;
+
+public class LeaderboardUpdater : MonoBehaviour {
+
+    LeaderboardUnit[] leaderboardUnits;
+
+    int currentPos = -50;
+    // Use this for initialization
+    void Start () {
+        leaderboardUnits = GetComponentsInChildren<LeaderboardUnit>();
+        foreach(var t in leaderboardUnits)
+        {
+            t.gameObject.SetActive(false);
+        }
+    }
+
+    void OnEnable()
+    {
+        ILeaderboard lb = PlayGamesPlatform.Instance.CreateLeaderboard();
+        lb.id = "LEADERBOARD_ID_PLACEHOLDER";
+        lb.LoadScores(ok =>
+        {
+            if (ok)
+                LoadUsersAndDisplay(lb);
+            else
+                Debug.Log("Error retrieving leaderboardi");
+        });
+    }
+    
+    // show the minimal leaderboard
+    internal void LoadUsersAndDisplay(ILeaderboard lb)
+    {
+        // get the user ids
+        List<string> userIds = new List<string>();
+        foreach (IScore score in lb.scores)
+            userIds.Add(score.userID);
+
+        // load the profiles and display 
+        Social.LoadUsers(userIds.ToArray(), (users) => {
+            string leaderboardStr = "Leaderboard loading: " + lb.title + " count = " + lb.scores.Length;
+            
+            //Display only 5 rows
+            for (int i = 0; i < lb.scores.Length; i++)
+            {
+                if (lb.scores[i].userID == PlayGamesPlatform.Instance.GetUserId())
+                {
+                    int num = 0;
+                    for (int j = i - 3; j < i + 2; j ++, num++)
+                    {
+                        if (j < 0)
+                        {
+                            continue;
+                        }
+                        if (j >= lb.scores.Length)
+                        {
+                            break;
+                        }
+
+                        IUserProfile found = FindUser(users, lb.scores[j].userID);
+                        leaderboardUnits[num].gameObject.SetActive(true);
+                        leaderboardUnits[num].Place.text = lb.scores[j].rank.ToString();
+                        leaderboardUnits[num].Name.text = found != null ? found.userName : "**unk_" + lb.scores[j].userID + "**";
+                        leaderboardUnits[num].Score.text = lb.scores[j].formattedValue;
+                    }
+                    break;
+                }
+            }
+
+            Debug.Log(leaderboardStr);
+        });
+    }
+
+    IUserProfile FindUser(IUserProfile[] users, string userId)
+    {
+        foreach (IUserProfile user in users)
+        {
+            if (user.id == userId)
+            {
+                return user;
+            }
+        }
+
+        return null;
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class TutorialCoop : MonoBehaviour
+{
+    [SerializeField] private TutorialSpawn firstSpawn;
+
+    void Start()
+    {
+        GameManager.hero.NoTakingDamage();
+        firstSpawn.Open();
+    }
+}
