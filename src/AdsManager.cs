@@ -44,7 +44,8 @@ public class AdsManager : MonoBehaviour
                     SaveLoad.IncreaseRes(1);
                     UIAnalyticEvents.CompleteRewarded("Res");
                 }
-                MainMenu.refreshCounts();
+                MainMenu.refreshCounts?.Invoke();
+                MenuInGame.RefreshGameOverType?.Invoke();
             }
         };
         Heyzap.HZIncentivizedAd.SetDisplayListener(listener);

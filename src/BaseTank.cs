@@ -161,7 +161,7 @@ public class BaseTank : MonoBehaviour, ExplosionListener
     /// Просчитывает угол направления башни для переданных координат
     /// </summary>
     /// <param name="touchPos"></param>
-    public virtual void CalculateAngleTower(Vector2 touchPos, bool needShoot)
+    public virtual void CalculateAngleTower(Vector2 touchPos, bool needShoot = false)
     {
         Vector2 tankScreenPos = Camera.main.WorldToScreenPoint(transform.position);
         Vector2 delta = touchPos - tankScreenPos;

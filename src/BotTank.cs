@@ -61,13 +61,13 @@ public class BotTank : HeroTank
     IEnumerator FindWeapon()
     {
         yield return new WaitForSeconds(0.5f);
-        if (typeBullet == TypeBullets.Simple)
+        if (typeBullet == TypeBullets.OneBounce)
         {
             yield break;
         }
 
         isAgentDestinationHero = false;
-        while (typeBullet == TypeBullets.Simple)
+        while (typeBullet == TypeBullets.OneBounce)
         {
             Weapon[] arrayWeapons = FindObjectsOfType<Weapon>();
             if (arrayWeapons.Length > 0)

@@ -77,7 +77,7 @@ public class EnemyHiding : BaseEnemyTank
         {
             if (Time.time > lastShoot + shootDelay)
             {
-                CalculateAngleTower(Camera.main.WorldToScreenPoint(GameManager.hero.transform.position));
+                CalculateAngleTower(Camera.main.WorldToScreenPoint(GameManager.hero.transform.position), true);
                 lastShoot = Time.time;
             }
         }

@@ -30,7 +30,7 @@ public class EnemyTank : BaseTank
 
         if (target)
         {
-            if (IsAccessShoot())CalculateAngleTower(Camera.main.WorldToScreenPoint(target.transform.position));
+            if (IsAccessShoot())CalculateAngleTower(Camera.main.WorldToScreenPoint(target.transform.position), true);
             else CalculateAngleTower(Camera.main.WorldToScreenPoint(target.transform.position), false);
         }
     }

@@ -54,7 +54,7 @@ public class HeroTank : BaseTank
 
     void Update()
     {
-        if (!OthersManager.IsTouchControl() && !GameManager.instance && Input.GetMouseButtonDown(0)) CalculateAngleTower(Input.mousePosition);
+        if (!OthersManager.IsTouchControl() && !GameManager.instance && Input.GetMouseButtonDown(0)) CalculateAngleTower(Input.mousePosition, true);
 
         base.Update();
     }

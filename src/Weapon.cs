@@ -89,7 +89,7 @@ public class Weapon : MonoBehaviour
             if (GameManager.instance.botTank == null || other.gameObject != GameManager.instance.botTank.gameObject)
             {
                 HeroCoop heroCoop = other.GetComponent<HeroCoop>();
-                if (heroCoop.typeBullet == HeroTank.TypeBullets.Independence)
+                if (heroCoop.typeBullet == HeroTank.TypeBullets.OneBounce)
                 {
                     heroCoop.view.RPC(nameof(HeroCoop.NewWeapon), PhotonTargets.All, typeBullet, countBulletsIndependent, reloadDuration);
                     view.TransferOwnership(PhotonNetwork.player);
@@ -99,7 +99,7 @@ public class Weapon : MonoBehaviour
             else
             {
                 BotTank bot = other.GetComponent<BotTank>();
-                if (bot.typeBullet == HeroTank.TypeBullets.Independence)
+                if (bot.typeBullet == HeroTank.TypeBullets.OneBounce)
                 {
                     bot.NewWeapon(typeBullet, countBulletsIndependent, reloadDuration);
                     PhotonNetwork.Destroy(gameObject);
