@@ -8,7 +8,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public static class Host
+public static partial class Host
 {
     /// <summary>Fresh engine, fresh save folder, online; static game state is the test's to set.</summary>
     public static void Reset()

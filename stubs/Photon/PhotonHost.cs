@@ -54,6 +54,12 @@ public static class PhotonHost
         Engine.Broadcast("OnConnectionFail", DisconnectCause.DisconnectByServerTimeout);
     }
 
+    // The server stops answering: the client's requests, pending or new, get no reply.
+    public static void StopAnswering()
+    {
+        PhotonNetwork.silent = true;
+    }
+
     // One network update: from's OnPhotonSerializeView writes a stream that to's reads.
     public static void Relay(PhotonView from, PhotonView to)
     {

@@ -8,6 +8,8 @@ public static class PhotonNetwork
     internal static Room hostRoom;
     internal static Room currentRoom;
     internal static ClientState state;
+    // Set by the host (PhotonHost.StopAnswering): requests get no reply, as on a stalled network.
+    internal static bool silent;
     private static int lastViewId;
 
     static PhotonNetwork()
@@ -21,6 +23,7 @@ public static class PhotonNetwork
         hostRoom = null;
         currentRoom = null;
         state = ClientState.PeerCreated;
+        silent = false;
         lastViewId = 0;
         sendRate = 20;
         sendRateOnSerialize = 10;
@@ -63,7 +66,7 @@ public static class PhotonNetwork
         state = ClientState.ConnectingToMasterserver;
         Engine.Post(() =>
         {
-            if (state != ClientState.ConnectingToMasterserver)
+            if (silent || state != ClientState.ConnectingToMasterserver)
                 return;
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
@@ -89,7 +92,7 @@ public static class PhotonNetwork
         state = ClientState.Joining;
         Engine.Post(() =>
         {
-            if (state != ClientState.Joining)
+            if (silent || state != ClientState.Joining)
                 return;
             Room found = hostRoom;
             if (found != null && found.IsOpen && found.IsVisible && found.PlayerCount < found.MaxPlayers)
@@ -120,7 +123,7 @@ public static class PhotonNetwork
         state = ClientState.Joining;
         Engine.Post(() =>
         {
-            if (state != ClientState.Joining)
+            if (silent || state != ClientState.Joining)
                 return;
             currentRoom = new Room(roomOptions != null ? roomOptions.MaxPlayers : 0, player.ID);
             currentRoom.players.Add(player);

@@ -13,15 +13,11 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static float unscaledTime { get; private set; }
-        public static int frameCount { get; private set; }
-        internal static void Reset() { time = unscaledTime = 0f; deltaTime = 0f; timeScale = 1f; fixedDeltaTime = 0.02f; frameCount = 0; }
+        internal static void Reset() { time = 0f; deltaTime = 0f; timeScale = 1f; fixedDeltaTime = 0.02f; }
         internal static void BeginFrame()
         {
             deltaTime = frameTime * timeScale;
             time += deltaTime;
-            unscaledTime += frameTime;
-            frameCount++;
         }
     }
 
@@ -63,7 +59,6 @@ namespace UnityEngine
         internal static bool mouseDown;
         public static Vector3 mousePosition { get; internal set; }
         public static Touch[] touches { get; internal set; } = new Touch[0];
-        public static int touchCount { get { return touches.Length; } }
         public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0f; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
         internal static void Reset() { axes.Clear(); mouseDown = false; mousePosition = Vector3.zero; touches = new Touch[0]; }
@@ -135,7 +130,7 @@ namespace UnityEngine
         {
             if (Engine.resources.TryGetValue(path, out Object o)) return o;
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".png");
-            return File.Exists(file) ? new Texture2D { name = Path.GetFileName(path) } : null;
+            return File.Exists(file) ? new Texture2D { name = Path.GetFileName(path), png = File.ReadAllBytes(file) } : null;
         }
         public static T Load<T>(string path) where T : Object { return Load(path) as T; }
     }

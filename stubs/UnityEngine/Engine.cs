@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     internal static class Engine
     {
-        internal class Invocation { public MonoBehaviour owner; public string method; public float due, repeat = -1f; }
+        internal class Invocation { public MonoBehaviour owner; public string method; public float due; }
         internal class SceneLoad { public string name; public LoadSceneMode mode; }
 
         internal static List<GameObject> objects = new List<GameObject>();
@@ -83,8 +83,9 @@ namespace UnityEngine
             int n = m.GetParameters().Length;
             object[] a = n == 0 ? null : Enumerable.Range(0, n).Select(i => args != null && i < args.Length ? args[i] : null).ToArray();
             object r;
+            // As in Unity, an exception in a message is logged and the engine carries on.
             try { r = m.Invoke(target, a); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+            catch (TargetInvocationException e) { Debug.Log(e.InnerException.GetType().Name + ": " + e.InnerException.Message + "\n" + e.InnerException.StackTrace); return true; }
             if (r is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
             return true;
         }
@@ -352,7 +353,7 @@ namespace UnityEngine
             foreach (Invocation i in invokes.Where(i => i.due <= Time.time + 1e-5f).OrderBy(i => i.due).ToArray())
             {
                 if (!invokes.Contains(i)) continue;
-                if (i.repeat >= 0f) i.due += Math.Max(i.repeat, 0.0001f); else invokes.Remove(i);
+                invokes.Remove(i);
                 if (i.owner) Call(i.owner, i.method);
             }
             ResumeAll(w => w == null || (w is WaitForSeconds ws && ws.seconds <= Time.time + 1e-5f) || (w is Coroutine c && c.done));
@@ -386,7 +387,10 @@ namespace UnityEngine
             {
                 if (!c.owner || !c.owner.gameObject.activeInHierarchy) { c.done = true; return; }
                 IEnumerator top = c.stack.Peek();
-                if (!top.MoveNext())
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e) { Debug.Log(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); c.done = true; return; }
+                if (!more)
                 {
                     c.stack.Pop();
                     if (c.stack.Count == 0) { c.done = true; return; }
@@ -423,6 +427,14 @@ namespace UnityEngine
             if (path != null) Engine.resources[path] = obj;
         }
 
+        /// <summary>The layer collision matrix of the project settings: the two layers no longer touch.</summary>
+        public static void IgnoreLayerCollision(string a, string b)
+        {
+            int la = LayerMask.NameToLayer(a), lb = LayerMask.NameToLayer(b);
+            Physics.ignoredLayers.Add((la, lb));
+            Physics.ignoredLayers.Add((lb, la));
+        }
+
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
         public static void RunSeconds(float seconds) { RunFrames((int)Math.Ceiling(seconds / Time.frameTime - 1e-4)); }
 
@@ -434,5 +446,7 @@ namespace UnityEngine
         public static string PersistentDataPath { get { return Application.persistentDataPath; } set { Application.persistentDataPath = value; } }
         public static void SendApplicationPause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
         public static IEnumerable<GameObject> Objects { get { return Engine.LiveObjects(); } }
+        public static GameObject Find(string name) { return Engine.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name); }
+        public static void Seed(int seed) { Random.rng = new System.Random(seed); }
     }
 }

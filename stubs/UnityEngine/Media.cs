@@ -11,10 +11,9 @@ namespace UnityEngine
         public bool mute;
         public float volume = 1f;
         public bool isPlaying { get; private set; }
-        public AudioClip lastOneShot { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { lastOneShot = c; }
+        public void PlayOneShot(AudioClip c, float volumeScale = 1f) { Debug.Log("PlayOneShot " + (c == null ? "none" : c.name)); }
     }
 
     public struct AnimatorStateInfo
@@ -28,7 +27,6 @@ namespace UnityEngine
         public float speed = 1f;
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo(); }
     }
 
@@ -52,7 +50,7 @@ namespace UnityEngine
     public class Material : Object
     {
         public Texture mainTexture;
-        public Vector2 mainTextureScale = Vector2.one;
+        public Vector2 mainTextureScale = new Vector2(1, 1);
         public Material() { }
         public Material(Material source) { mainTexture = source.mainTexture; mainTextureScale = source.mainTextureScale; }
     }

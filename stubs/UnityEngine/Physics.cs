@@ -93,6 +93,8 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~4;
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        // The project's layer collision matrix (set by the host): pairs of layers that never touch.
+        internal static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
         static IEnumerable<Collider> Colliders()
         {
@@ -121,6 +123,7 @@ namespace UnityEngine
                     Collider a = all[i], b = all[j];
                     if (a.transform.root == b.transform.root && a.attachedRigidbody == b.attachedRigidbody && a.attachedRigidbody != null) continue;
                     if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
+                    if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     if (!Overlap(a, b, out Vector3 depth)) continue;
                     now.Add((a, b));
                     bool isNew = !touching.Contains((a, b));
@@ -213,7 +216,7 @@ namespace UnityEngine
             }).ToArray();
         }
 
-        internal static void Reset() { touching.Clear(); }
+        internal static void Reset() { touching.Clear(); ignoredLayers.Clear(); }
     }
 
     public sealed class Camera : Behaviour
