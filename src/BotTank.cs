@@ -61,7 +61,7 @@ public class BotTank : HeroTank
     IEnumerator FindWeapon()
     {
         yield return new WaitForSeconds(0.5f);
-        if (typeBullet == TypeBullets.OneBounce)
+        if (typeBullet != TypeBullets.OneBounce)
         {
             yield break;
         }
