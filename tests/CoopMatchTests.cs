@@ -6,7 +6,14 @@ public class CoopMatchTests
 {
     static int Count(string name) { return EngineHost.Objects.Count(g => g.name == name); }
     static SpawnCoop Spawn(int n) { return EngineHost.Find("Spawn" + n).GetComponent<SpawnCoop>(); }
-    static MenuInGame Menu() { return Object.FindObjectOfType<MenuInGame>(); }
+
+    /// <summary>Takes the tank down (10 damage) and returns the circle it leaves a frame later.</summary>
+    static ResurrectionCoop Down(BaseTank tank)
+    {
+        tank.ExplosionDamage(10);
+        EngineHost.RunFrames(1);
+        return Object.FindObjectOfType<ResurrectionCoop>();
+    }
 
     [Fact]
     public void MatchHandsTheTanksToThePlayersOpensTheFirstSpawnAndLoadsMenuInGame()
@@ -18,7 +25,7 @@ public class CoopMatchTests
         Assert.True(hero.shining.activeSelf && !partner.shining.activeSelf);
         Assert.NotNull(partner.Get<SkinnedMeshRenderer>("meshRenderer").material.mainTexture);
         Assert.Same(hero.gameObject, Camera.main.GetComponent<FollowCamera>().target);
-        Assert.True(Menu().panelCoop.activeSelf);
+        Assert.True(Host.Menu.panelCoop.activeSelf);
         Assert.Equal(1, Time.timeScale);
         Assert.False(Spawn(1).Get<GameObject>("shieldObject").activeSelf);
         Assert.True(Spawn(2).Get<GameObject>("shieldObject").activeSelf);
@@ -75,9 +82,7 @@ public class CoopMatchTests
 
         hero.transform.position = new Vector3(0, 0, -6);
         hero.ExplosionDamage(5);
-        GameObject area = Host.Go("HealingArea", "Untagged", Host.Partner().transform);
-        area.AddComponent<HealthyArea>();
-        Host.CoopBox(area, 20, true);
+        Host.Go("HealingArea", Host.Partner()).Box<HealthyArea>(20, true);
         EngineHost.RunFrames(3);
         Assert.Equal(10, hero.countHealth);
     }
@@ -114,7 +119,7 @@ public class CoopMatchTests
         Assert.False(onPartner);
         Assert.Equal(HeroTank.TypeBullets.Power, hero.typeBullet);
         Assert.Equal(0.3f, hero.reloadDuration);
-        Assert.True(Menu().iconBulletPower.activeSelf);
+        Assert.True(Host.Menu.iconBulletPower.activeSelf);
 
         hero.transform.position = new Vector3(0, 0, -8);
         EngineHost.RunFrames(2);
@@ -142,9 +147,7 @@ public class CoopMatchTests
     {
         Host.Reset();
         HeroCoop hero = Host.Match(true), partner = Host.Partner();
-        hero.ExplosionDamage(10);
-        EngineHost.RunFrames(1);
-        ResurrectionCoop circle = Object.FindObjectOfType<ResurrectionCoop>();
+        ResurrectionCoop circle = Down(hero);
         Assert.Same(hero, circle.tank);
 
         partner.transform.position = new Vector3(1, 0, 0);
@@ -168,7 +171,7 @@ public class CoopMatchTests
         Assert.False(hero);
 
         EngineHost.RunSeconds(1.6f);
-        Assert.True(Menu().panelGameOver.activeSelf && Menu().panelGameOverCoop.activeSelf);
+        Assert.True(Host.Menu.panelGameOver.activeSelf && Host.Menu.panelGameOverCoop.activeSelf);
         Assert.Equal(ClientState.Disconnected, PhotonNetwork.connectionStateDetailed);
     }
 
@@ -205,13 +208,11 @@ public class CoopMatchTests
         GameObject visible = null;
         HeroCoop hero = Host.Match(false, () =>
         {
-            GameObject wall = Host.Go("Wall");
+            GameObject wall = Host.Go("Wall", at: new Vector3(0, 0, -9));
             wall.layer = LayerMask.NameToLayer("Wall");
-            wall.transform.position = new Vector3(0, 0, -9);
             wall.AddComponent<BoxCollider>().size = new Vector3(60, 4, 1);
-            Host.CoopEnemyTank(Host.Go("Hidden")).transform.position = new Vector3(0, 0, -12);
-            visible = Host.CoopEnemyTank(Host.Go("Visible"));
-            visible.transform.position = new Vector3(0, 0, 16);
+            Host.CoopEnemyTank(Host.Go("Hidden", at: new Vector3(0, 0, -12)));
+            visible = Host.CoopEnemyTank(Host.Go("Visible", at: new Vector3(0, 0, 16)));
         });
         BotTank bot = Host.Partner().GetComponent<BotTank>();
         EngineHost.RunSeconds(1.5f);
@@ -234,7 +235,7 @@ public class CoopMatchTests
         EngineHost.RunSeconds(10);
         Assert.False(weapon);
         Assert.Equal(HeroTank.TypeBullets.Power, GameManager.instance.botTank.typeBullet);
-        Assert.True(Menu().iconBulletPower2P.activeSelf);
+        Assert.True(Host.Menu.iconBulletPower2P.activeSelf);
     }
 
     [Fact]
@@ -242,13 +243,7 @@ public class CoopMatchTests
     {
         Host.Reset();
         Teleport a = null, b = null;
-        HeroCoop hero = Host.Match(false, () =>
-        {
-            a = TeleportAt(new Vector3(0, 0, 10));
-            b = TeleportAt(new Vector3(60, 0, 10));
-            a.linkTeleport = b;
-            b.linkTeleport = a;
-        });
+        HeroCoop hero = Host.Match(false, () => (a, b) = Host.Teleports(new Vector3(0, 0, 10), new Vector3(60, 0, 10)));
         EngineHost.RunSeconds(1.5f);
         hero.transform.position = a.transform.position;
         EngineHost.RunFrames(2);
@@ -258,17 +253,6 @@ public class CoopMatchTests
         Assert.True(GameManager.instance.botTank.transform.position.x > 45);
     }
 
-    static Teleport TeleportAt(Vector3 at)
-    {
-        GameObject go = Host.Go("Teleport");
-        go.transform.position = at;
-        Host.CoopBox(go, 1, true);
-        Teleport t = go.AddComponent<Teleport>();
-        t.particleIn = go.AddComponent<ParticleSystem>();
-        t.particleOut = t.particleIn;
-        return t;
-    }
-
     [Fact]
     public void DeadBotLeavesACircleAndThePlayerRevivesIt()
     {
@@ -276,9 +260,7 @@ public class CoopMatchTests
         HeroCoop hero = Host.Match(false);
         EngineHost.RunSeconds(1.5f);
         BotTank bot = GameManager.instance.botTank;
-        bot.ExplosionDamage(10);
-        EngineHost.RunFrames(1);
-        ResurrectionCoop circle = Object.FindObjectOfType<ResurrectionCoop>();
+        ResurrectionCoop circle = Down(bot);
         Assert.Same(bot, circle.bot);
         Assert.False(bot.gameObject.activeSelf);
 
@@ -317,7 +299,7 @@ public class CoopMatchTests
         Debug.lines.Clear();
         EngineHost.RunSeconds(1.6f);
 
-        Assert.True(Menu().panelWinCoop.activeSelf);
+        Assert.True(Host.Menu.panelWinCoop.activeSelf);
         Assert.Equal(1, SaveLoad.savesCollection.Wins);
         Assert.Contains("Social.ReportScore 1 to LEADERBOARD_ID_PLACEHOLDER", Debug.lines);
     }

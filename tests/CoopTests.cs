@@ -13,17 +13,17 @@ public class CoopTests
         Host.RegisterCoop();
         EngineHost.RegisterScene("TutorialCoop", () =>
         {
-            Host.Go("Hero", "Hero").AddComponent<Rigidbody>().gameObject.AddComponent<HeroTank>().isHero = true;
-            GameObject enemy = Host.CoopPrefab("TutorialEnemy", g => { g.tag = "Enemy"; g.AddComponent<BaseTank>().countHealth = 1; });
-            GameObject spawn = Host.Go("TutorialSpawn", "Enemy"), shield = Host.Go("Shield", "Untagged", spawn.transform);
+            Host.Go("Hero", tag: "Hero").AddComponent<Rigidbody>().gameObject.AddComponent<HeroTank>().isHero = true;
+            GameObject enemy = Host.Asset("TutorialEnemy", g => { g.tag = "Enemy"; g.AddComponent<BaseTank>().countHealth = 1; });
+            GameObject spawn = Host.Go("TutorialSpawn", tag: "Enemy"), shield = Host.Go("Shield", spawn.transform);
             var spawner = spawn.AddComponent<TutorialSpawn>().Set("spawns", new[] { spawn.transform }).Set("enemies", new[] { enemy })
-                .Set("shieldObject", shield).Set("baseObject", Host.Go("Base", "Untagged", spawn.transform)).Set("maxEnemies", 1);
+                .Set("shieldObject", shield).Set("baseObject", Host.Go("Base", spawn.transform)).Set("maxEnemies", 1);
             Host.Go("TutorialCoop").AddComponent<TutorialCoop>().Set("firstSpawn", spawner);
         });
         Host.OpenMenu().ClickCoop();
         EngineHost.RunFrames(1);
         Assert.Equal("TutorialCoop", SceneManager.GetActiveScene().name);
-        MenuInGame menu = Object.FindObjectOfType<MenuInGame>();
+        MenuInGame menu = Host.Menu;
         Assert.True(menu.panelTutorialCoop.activeSelf);
 
         HeroTank hero = GameManager.hero;

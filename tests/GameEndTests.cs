@@ -196,11 +196,10 @@ public class GameEndTests
     public void InterstitialWaitsForTheThirdGamePastTheFirstLevelsThenItsCooldown(int world, int level, bool coop, bool shown)
     {
         Host.Reset();
-        Host.Managers();
-        EngineHost.RunFrames(1);
+        LevelProgressManager progress = Host.OpenManagers("Level");
         Debug.lines.Clear();
-        LevelProgressManager.instance.currentWorldIndex = world;
-        LevelProgressManager.instance.currentLevelIndex = level;
+        progress.currentWorldIndex = world;
+        progress.currentLevelIndex = level;
         MenuInGame.isCoop = coop;
         AdsManager ads = AdsManager.instance;
         int Shows() => Debug.lines.Count(l => l == "HZInterstitialAd.Show");
@@ -216,7 +215,6 @@ public class GameEndTests
         Assert.Equal(shown ? 1 : 0, Shows());
         EngineHost.RunSeconds(0.2f);
         ads.TryShowInterstitial();
-        MenuInGame.isCoop = false;
         Assert.Equal(shown ? 2 : 0, Shows());
     }
 

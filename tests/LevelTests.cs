@@ -84,12 +84,12 @@ public class LevelTests
         }
         else if (control == "Joystick")
         {
-            var stick = Host.Under(canvas, "Joystick").AddComponent<Joystick>();
+            var stick = Host.Go("Joystick", canvas).AddComponent<Joystick>();
             (stick.parentCanvas = canvas.gameObject.AddComponent<RectTransform>()).sizeDelta = new Vector2(1920, 1080);
-            stick.bkgJoystick = Host.Under(canvas, "Bkg").AddComponent<Image>();
+            stick.bkgJoystick = Host.Go("Bkg", canvas).AddComponent<Image>();
             stick.bkgJoystick.rectTransform.anchoredPosition = Center;
             stick.bkgJoystick.rectTransform.sizeDelta = new Vector2(200, 200);
-            stick.centerJoystick = Host.Under(canvas, "Center").AddComponent<Image>();
+            stick.centerJoystick = Host.Go("Center", canvas).AddComponent<Image>();
             EngineHost.RunFrames(1);
             var drive = new Touch { fingerId = 0, position = Center + new Vector2(80, 0), phase = TouchPhase.Moved };
             EngineHost.SetTouches(drive, new Touch { fingerId = 1, position = up, phase = TouchPhase.Began });
@@ -142,7 +142,7 @@ public class LevelTests
         Host.Reset();
         HeroTank hero = Host.PlayLevel(() =>
         {
-            foreach (float x in new[] { -4f, 4f }) Host.Prop<BoxCollider>(new Vector3(x, 0, 0), 1, "Wall").size = new Vector3(1, 2, 20);
+            foreach (float x in new[] { -4f, 4f }) Host.Go("Wall", tag: "Wall", at: new Vector3(x, 0, 0)).AddComponent<BoxCollider>().size = new Vector3(1, 2, 20);
         });
         hero.CalculateAngleTower((Vector2)Host.OnScreen(hero.transform.position) + new Vector2(0, 200), true);
         EngineHost.RunSeconds(0.6f);
@@ -210,7 +210,7 @@ public class LevelTests
         Host.PlayLevel(() =>
         {
             Host.LevelEnemy(typeof(EnemyTank1), new Vector3(0, 0, 14));
-            wall = Host.Prop<BoxCollider>(new Vector3(0, 0, 6), 2, "Wall").gameObject;
+            wall = Host.Go("Wall", tag: "Wall", at: new Vector3(0, 0, 6)).Box<BoxCollider>(2).gameObject;
         });
         EngineHost.RunSeconds(1);
         Assert.Equal(0, Host.Count("Bullet"));
@@ -231,9 +231,8 @@ public class LevelTests
         Transform bar = null;
         HeroTank hero = Host.PlayLevel(() =>
         {
-            target = Host.LevelEnemy(typeof(EnemyTank1), new Vector3(0, 0, 8), 4);
-            target.Set("reloadDuration", 100f).Set("needStartReloading", true);
-            bar = Host.Under(target.transform, "HealthBar").transform;
+            target = Host.LevelEnemy(typeof(EnemyTank1), new Vector3(0, 0, 8), 4, true);
+            bar = Host.Go("HealthBar", target).transform;
             target.Set("healthBar", bar);
             Host.LevelEnemy(typeof(EnemyTank1), new Vector3(-8, 0, 0), 3);
         });
@@ -264,12 +263,10 @@ public class LevelTests
         TileDestroy tile = null;
         Host.PlayLevel(() =>
         {
-            enemy = Host.LevelEnemy(typeof(EnemyTank1), new Vector3(10, 0, 1));
-            enemy.Set("reloadDuration", 100f).Set("needStartReloading", true);
-            barrel = Host.Prop<Barrel>(new Vector3(10, 0, -1.2f), 1, "Barrel");
+            enemy = Host.LevelEnemy(typeof(EnemyTank1), new Vector3(10, 0, 1), 3, true);
+            barrel = Host.Go("Barrel", tag: "Barrel", at: new Vector3(10, 0, -1.2f)).Box<Barrel>();
             barrel.explosionPrefab = Host.ExplosionAsset("BarrelExplosion").gameObject;
-            tile = Host.Prop<TileDestroy>(new Vector3(8.8f, 0, 0));
-            tile.transform.SetParent(Host.Go("TileElement").transform);
+            tile = Host.Go("TileDestroy", Host.Go("TileElement").transform, at: new Vector3(8.8f, 0, 0)).Box<TileDestroy>();
         });
         Explosion blast = Host.ExplosionAsset("Blast", 2, 3f);
         blast.delay = 0.3f;
@@ -291,10 +288,10 @@ public class LevelTests
         Host.Reset();
         HeroTank hero = Host.PlayLevel(() =>
         {
-            Host.Prop<Barrel>(new Vector3(-6, 0, 0), 1, "Barrel").explosionPrefab = Host.Asset("BarrelExplosion");
-            Host.Prop<TileDestroy>(new Vector3(0, 0, 6), 1.5f).transform.SetParent(Host.Go("TileElement").transform);
-            Host.Prop<Mine>(new Vector3(0, 0, -3)).explosionPrefab = Host.Asset("MineExplosion");
-            Host.Prop<DestroyCollider>(new Vector3(6, 0, 0), 1, "Untagged", true);
+            Host.Go("Barrel", tag: "Barrel", at: new Vector3(-6, 0, 0)).Box<Barrel>().explosionPrefab = Host.Asset("BarrelExplosion");
+            Host.Go("TileDestroy", Host.Go("TileElement").transform, at: new Vector3(0, 0, 6)).Box<TileDestroy>(1.5f);
+            Host.Go("Mine", at: new Vector3(0, 0, -3)).Box<Mine>().explosionPrefab = Host.Asset("MineExplosion");
+            Host.Go("DestroyCollider", at: new Vector3(6, 0, 0)).Box<DestroyCollider>(1, true);
         });
         hero.reloadDuration = 0;
         Vector2 at = Host.OnScreen(hero.transform.position);

@@ -10,7 +10,7 @@ public class MatchmakingTests
     {
         Host.Reset();
         SaveLoad.IncreaseDH(1);
-        ConnectionManager joining = Host.OpenJoining();
+        ConnectionManager joining = Host.OpenMenu(MainMenu.Panels.Joining).panelJoining.GetComponent<ConnectionManager>();
         EngineHost.RunFrames(3);
         Assert.True(PhotonNetwork.isMasterClient);
         Assert.Equal(2, PhotonNetwork.room.MaxPlayers);
@@ -47,7 +47,7 @@ public class MatchmakingTests
     public void AFailedConnectionGoesBackToTheMenusNoInternetPanel(string failure)
     {
         Host.Reset();
-        Host.OpenJoining();
+        Host.OpenMenu(MainMenu.Panels.Joining);
         if (failure == "unreachable") EngineHost.SetReachability(NetworkReachability.NotReachable);
         if (failure.StartsWith("no answer")) PhotonHost.StopAnswering();
         EngineHost.RunFrames(3);

@@ -197,7 +197,6 @@ public class MenuTests
     public void SettingsOpenedFromThePauseCloseBackToThePause()
     {
         Host.Reset();
-        MenuInGame.isCoop = false;
         EngineHost.RegisterScene("Settings", () => Host.Wired<Settings>("Settings"));
         MenuInGame menu = Host.OpenInGameMenu();
         menu.ClickPause();
@@ -230,7 +229,6 @@ public class MenuTests
     public void RewardedVideoOnGameOverTurnsThePricedX2OfferIntoTheReadyOne()
     {
         Host.Reset();
-        MenuInGame.isCoop = false;
         MenuInGame menu = Host.OpenInGameMenu();
         menu.GameOver();
         Assert.True(menu.panelGameOverEmptyX2.activeSelf);

@@ -12,8 +12,7 @@ public class ProgressTests
     {
         Host.Reset();
         PlayerPrefs.SetInt("WasTrained", 0);
-        Host.Open("MainMenu", Host.Managers);
-        LevelProgressManager.instance.CompleteCurrentLevel(3);
+        Host.OpenManagers("MainMenu").CompleteCurrentLevel(3);
         var barrel = new Texture2D();
         EngineHost.RegisterResource("Textures/Shadows/Desert/Barrel", barrel);
         Host.Marked("Desert2", "MenuInGame");
@@ -66,9 +65,9 @@ public class ProgressTests
     public void SelectLevelGoesBackOrPlaysTheCurrentLevel(string click, string scene)
     {
         Host.Reset();
-        Host.Open("MainMenu", Host.Managers);
-        LevelProgressManager.instance.currentWorldIndex = 2;
-        LevelProgressManager.instance.currentLevelIndex = 4;
+        var progress = Host.OpenManagers("MainMenu");
+        progress.currentWorldIndex = 2;
+        progress.currentLevelIndex = 4;
         Host.Marked("SelectWorld", "Snow5", "MenuInGame");
         Host.Open("SelectLevel", () => Host.Go("SelectLevel").AddComponent<SelectLevel>());
         var select = Object.FindObjectOfType<SelectLevel>();
@@ -82,8 +81,7 @@ public class ProgressTests
     public void ProgressKeepsTheBestStarsOpensTheNextLevelIsSavedAndResetClearsItAndTheSettings()
     {
         Host.Reset();
-        Host.Open("Splash", Host.Managers);
-        var progress = LevelProgressManager.instance;
+        var progress = Host.OpenManagers("Splash");
         progress.currentLevelIndex = 3;
         progress.CompleteCurrentLevel(2);
         progress.CompleteCurrentLevel(1);
@@ -92,8 +90,7 @@ public class ProgressTests
         OthersManager.instance.SetQualityLevel("High");
 
         Host.Restart();
-        Host.Open("Splash", Host.Managers);
-        progress = LevelProgressManager.instance;
+        progress = Host.OpenManagers("Splash");
         Assert.Equal(2, progress.GetAllCollectedStars());
         Assert.Equal(2, progress.GetLevelInfo(0, 3).countStars);
         Assert.True(progress.IsOpenLevel("Desert", "5"));
@@ -103,8 +100,7 @@ public class ProgressTests
         progress.ResetData();
         OthersManager.instance.ResetData();
         Host.Restart();
-        Host.Open("Splash", Host.Managers);
-        progress = LevelProgressManager.instance;
+        progress = Host.OpenManagers("Splash");
         Assert.Equal(0, progress.GetAllCollectedStars());
         Assert.True(progress.IsOpenLevel("Desert", "1"));
         Assert.False(progress.IsOpenLevel("Desert", "5"));
@@ -116,8 +112,7 @@ public class ProgressTests
     public void WorldsOpenAtTheirStarThresholdsAndTheNextLevelExistsOnlyInAnOpenWorld()
     {
         Host.Reset();
-        Host.Open("Splash", Host.Managers);
-        var p = LevelProgressManager.instance;
+        var p = Host.OpenManagers("Splash");
         for (p.currentLevelIndex = 0; p.currentLevelIndex < 7; p.currentLevelIndex++)
             p.CompleteCurrentLevel(p.currentLevelIndex < 6 ? 3 : 1);
         Assert.Equal(-1, p.TryOpenWorld());
@@ -163,25 +158,24 @@ public class ProgressTests
     public void TutorialWalksThroughItsTapsProtectsTheHeroAndWinningSetsWasTrained()
     {
         Host.Reset();
-        MenuInGame.isCoop = false;
         MainMenu menu = Host.OpenMenu();
         Host.RegisterTutorial();
         Host.RegisterInGameMenu();
         menu.SelectWorld();
         EngineHost.RunFrames(2);
         var tutorial = Object.FindObjectOfType<Tutorial>();
-        var inGame = Object.FindObjectOfType<MenuInGame>();
+        var inGame = Host.Menu;
         HeroTank hero = GameManager.hero;
         GameObject Part(string name) { return tutorial.Get<GameObject>(name); }
         Assert.True(inGame.panelTutorial.activeSelf && Part("TutorialWalk").activeSelf);
         Assert.False(Part("AttackArea").activeSelf || Part("AttackButton").activeSelf);
 
-        Host.Tap(Part("JoystickButton"));
+        Host.Press(Part("JoystickButton").transform);
         Assert.False(Part("TutorialWalk").activeSelf);
         EngineHost.RunSeconds(2.1f);
         Assert.True(Part("AttackArea").activeSelf && Part("TutorialShoot").activeSelf);
 
-        Host.Tap(Part("AttackArea"));
+        Host.Press(Part("AttackArea").transform);
         EngineHost.RunSeconds(4.1f);
         Assert.False(Part("AttackArea").activeSelf);
         Assert.True(Part("AttackButton").activeSelf && Part("TutorialAutoAimShoot").activeSelf);
@@ -189,7 +183,7 @@ public class ProgressTests
         Assert.Equal(3, hero.countHealth);
         Assert.Equal("Untagged", hero.tag);
 
-        Host.Tap(Part("AttackButton"));
+        Host.Press(Part("AttackButton").transform);
         Assert.Equal("Hero", hero.tag);
         Assert.False(Part("TutorialAutoAimShoot").activeSelf);
 
@@ -209,9 +203,9 @@ public class ProgressTests
         Host.Reset();
         if (trained) PlayerPrefs.SetInt("WasTrained", 0);
         MenuInGame.isCoop = coop;
-        Host.Open("Lava3", Host.Managers);
-        LevelProgressManager.instance.currentWorldIndex = 1;
-        LevelProgressManager.instance.currentLevelIndex = 2;
+        var progress = Host.OpenManagers("Lava3");
+        progress.currentWorldIndex = 1;
+        progress.currentLevelIndex = 2;
         NumberLevel number = null;
         Host.Open("MenuInGame", () => number = Host.Wired<NumberLevel>("NumberLevel"), true);
         Assert.Equal((title, title), (number.nameLevel.text, number.nameLevel2.text));

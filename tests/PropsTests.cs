@@ -7,14 +7,6 @@ using Xunit;
 // Level props and sharing (jobs 17 and 20).
 public class PropsTests
 {
-    static Teleport Pad(Vector3 at)
-    {
-        Teleport pad = Host.Prop<Teleport>(at, 1, "Untagged", true);
-        pad.particleIn = Host.Under(pad.transform, "In").AddComponent<ParticleSystem>();
-        pad.particleOut = Host.Under(pad.transform, "Out").AddComponent<ParticleSystem>();
-        return pad;
-    }
-
     static void StepOffAndOn(HeroTank hero, Vector3 pad)
     {
         hero.transform.position = pad + new Vector3(0, 0, -3);
@@ -32,13 +24,9 @@ public class PropsTests
         HeroTank hero = Host.PlayLevel(() =>
         {
             gate = Host.Go("Gate").AddComponent<Gate>();
-            gate.door = Host.Under(gate.transform, "Door").transform;
-            gate.door.localPosition = new Vector3(3, 0, 0);
-            Host.Prop<ButtonForGates>(new Vector3(-4, 0, 0), 1, "Untagged", true).gates = new[] { gate };
-            a = Pad(new Vector3(0, 0, -3));
-            b = Pad(new Vector3(-10, 0, -10));
-            a.linkTeleport = b;
-            b.linkTeleport = a;
+            gate.door = Host.Go("Door", gate, at: new Vector3(3, 0, 0)).transform;
+            Host.Go("ButtonForGates", at: new Vector3(-4, 0, 0)).Box<ButtonForGates>(1, true).gates = new[] { gate };
+            (a, b) = Host.Teleports(new Vector3(0, 0, -3), new Vector3(-10, 0, -10));
         });
         BotTank bot = Host.Hidden("Bot").AddComponent<BotTank>();
         GameManager.instance.botTank = bot;
@@ -68,14 +56,14 @@ public class PropsTests
         Host.Reset();
         Application.targetFrameRate = -1;
         HeroTank hero = Host.PlayLevel();
-        Transform label = Host.Under(hero.transform, "Label").AddComponent<NoRotatable>().transform;
+        Transform label = Host.Go("Label", hero).AddComponent<NoRotatable>().transform;
         GameObject preload = Host.Go("Preload");
         preload.AddComponent<PreloadAndDestroy>();
         Host.Go("FPS").AddComponent<FPSManager>();
         TileElement tiles = Host.Go("Tiles").AddComponent<TileElement>();
         tiles.tile = Host.Asset("Tile");
         tiles.shadow = Host.Asset("Shadow");
-        Host.Under(tiles.transform, "Old");
+        Host.Go("Old", tiles);
         var material = new Material();
         GameObject ground = Host.Go("Ground");
         ground.AddComponent<MeshRenderer>().sharedMaterial = material;

@@ -8,7 +8,7 @@ public class StartTests
     public void SplashOpensMainMenuAfterThreeSecondsAndManagersSurvive()
     {
         Host.Reset();
-        EngineHost.RegisterScene("MainMenu", () => Host.Go("MenuCamera"));
+        Host.Marked("MainMenu");
         Host.Open("Splash", () => { Host.Go("Splash").AddComponent<Splash>(); Host.Managers(); });
 
         EngineHost.RunSeconds(2.9f);
