@@ -28,6 +28,18 @@ public class MatchmakingTests
     }
 
     [Fact]
+    public void JoiningFindsTheRoomAnotherPlayerOpenedInsteadOfCreatingOne()
+    {
+        Host.Reset();
+        PhotonHost.OpenRoom(2);
+        Host.OpenMenu(MainMenu.Panels.Joining);
+        EngineHost.RunFrames(3);
+        Assert.Equal(ClientState.Joined, PhotonNetwork.connectionStateDetailed);
+        Assert.Equal(2, PhotonNetwork.room.PlayerCount);
+        Assert.False(PhotonNetwork.isMasterClient);
+    }
+
+    [Fact]
     public void WithNoOneJoiningTheTimedLoadAfter20To34SecondsBringsAnArenaWithASavedDoubleHealth()
     {
         Host.Reset();
