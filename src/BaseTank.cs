@@ -217,7 +217,7 @@ public class BaseTank : MonoBehaviour, ExplosionListener
 
     public virtual void TakeDamage(int damage, BaseBullet bullet)
     {
-        if (countHealth < 0)
+        if (countHealth <= 0)
         {
             return;
         }

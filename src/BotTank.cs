@@ -373,7 +373,7 @@ public class BotTank : HeroTank
 
         // Screen-space angle: 0 means right, 90 means up.
         angle = Mathf.Atan2(vectorClickFromPlayer.y, vectorClickFromPlayer.x) * Mathf.Rad2Deg;
-        angleTower = angle;
+        angleTower = angle - 90;
         UpdateTowerRotation();
         if (needShoot && IsAccessShoot(true))
         {
@@ -456,7 +456,7 @@ public class BotTank : HeroTank
     public override void TakeDamage(int damage, BaseBullet bullet)
     {
         //Already dead
-        if (countHealth < 0)
+        if (countHealth <= 0)
             return;
 
         countHealth -= damage;

@@ -219,7 +219,8 @@ public class CoopMatchTests
         Assert.True(bot.enabled && !Host.Partner().enabled);
         Assert.Same(bot, GameManager.instance.botTank);
         Assert.Same(visible.transform, bot.Get<Transform>("closestTarget"));
-        Assert.True(Count("Bullet(Clone)") > 0);
+        EngineHost.RunSeconds(3);
+        Assert.InRange(visible.GetComponent<EnemyCoop>().countHealth, 0, 2);
 
         hero.transform.position = new Vector3(30, 0, 0);
         EngineHost.RunSeconds(12);
@@ -260,8 +261,9 @@ public class CoopMatchTests
         HeroCoop hero = Host.Match(false);
         EngineHost.RunSeconds(1.5f);
         BotTank bot = GameManager.instance.botTank;
-        ResurrectionCoop circle = Down(bot);
-        Assert.Same(bot, circle.bot);
+        bot.ExplosionDamage(10); // two hits in one step leave one circle
+        Down(bot);
+        Assert.Same(bot, Assert.Single(Object.FindObjectsOfType<ResurrectionCoop>()).bot);
         Assert.False(bot.gameObject.activeSelf);
 
         hero.transform.position = bot.transform.position;

@@ -32,8 +32,9 @@ public class GameEndTests
         Assert.False(menu.panelPlay.activeSelf);
         Assert.Equal(3, LevelProgressManager.instance.worlds[0].levels[0].countStars);
         Assert.True(LevelProgressManager.instance.worlds[0].levels[1].isOpen);
-        Assert.Contains("Review.Show False", Debug.lines);
-        Assert.Contains("Analytics Level1W {Stars=3}", Debug.lines);
+        // Both guns' bullets hit the 1-health enemy in one frame: it dies, and Win runs, once.
+        Assert.Single(Debug.lines, l => l == "Review.Show False");
+        Assert.Single(Debug.lines, l => l == "Analytics Level1W {Stars=3}");
         Assert.Equal("HZBannerAd.ShowWithOptions bottom", Banner());
         hero.MoveTo(new Vector2(1, 0));
         EngineHost.RunFrames(2);

@@ -241,20 +241,25 @@ public static class Host
         return Asset(name, g => g.Box<Rigidbody>(size, true).isKinematic = true).AddComponent<Explosion>().Set("damage", damage);
     }
 
-    /// <summary>A tank: box and body, a flat tower turning about its own z, a spawner with muzzles 1.2 ahead.</summary>
+    /// <summary>Gives the tank a flat tower turning about its own z, and a spawner with muzzles `ahead` in front.</summary>
+    static Transform Turret(BaseTank tank, int muzzles = 1, float ahead = 1.2f)
+    {
+        Transform holder = Go("TowerHolder", tank.transform).transform;
+        holder.localRotation = Quaternion.Euler(90, 180, 0);
+        tank.tankTowerObject = Go("Tower", holder);
+        tank.spawnerBulletTransform = Go("Spawner", tank.tankTowerObject.transform).transform;
+        for (int i = 0; i < muzzles; i++) Go("Muzzle", tank.spawnerBulletTransform, at: new Vector3(ahead, (i - (muzzles - 1) / 2f) * 0.6f, 0));
+        return tank.spawnerBulletTransform;
+    }
+
+    /// <summary>A tank: box and body, a turret with muzzles 1.2 ahead.</summary>
     public static BaseTank LevelTank(Type type, string tag, Vector3 at, int health = 3, int muzzles = 1)
     {
         GameObject go = Go(type.Name, null, tag, at);
         go.layer = LayerMask.NameToLayer(tag);
         go.Box<Rigidbody>();
-        Transform holder = Go("TowerHolder", go.transform).transform;
-        holder.localRotation = Quaternion.Euler(90, 180, 0);
-        GameObject tower = Go("Tower", holder);
-        Transform spawner = Go("Spawner", tower.transform).transform;
-        for (int i = 0; i < muzzles; i++) Go("Muzzle", spawner, at: new Vector3(1.2f, (i - (muzzles - 1) / 2f) * 0.6f, 0));
         var tank = (BaseTank)go.AddComponent(type);
-        tank.tankTowerObject = tower;
-        tank.spawnerBulletTransform = spawner;
+        Transform spawner = Turret(tank, muzzles);
         tank.countHealth = health;
         tank.isHero = tag == "Hero";
         tank.bulletPrefab = type == typeof(Dron) ? laser : type == typeof(EnemyTank2) ? homing : shot;
@@ -277,11 +282,7 @@ public static class Host
         MainMenu.currentPanel = MainMenu.Panels.MainMenu;
         Debug.lines.Clear();
         EngineHost.Seed(9);
-        // The project's layer matrix: a side's bullets pass its own tanks and bullets.
-        foreach (string side in new[] { "Hero", "Enemy" })
-            foreach (string other in new[] { side, "Bullet" + side, "Bullet" + side + "Curve" })
-                EngineHost.IgnoreLayerCollision("Bullet" + side, other);
-        EngineHost.IgnoreLayerCollision("BulletHeroCurve", "Hero");
+        LayerMatrix();
         Managers();
         PlayerPrefs.SetInt("WasTrained", 0);
         shot = BulletAsset<Bullet>("Bullet");
@@ -294,6 +295,15 @@ public static class Host
         LoadingScreenManager.LoadScenes("Desert1", "MenuInGame", Color.black);
         EngineHost.RunFrames(1);
         return GameManager.hero;
+    }
+
+    /// <summary>The project's layer matrix: a side's bullets pass its own tanks and bullets.</summary>
+    static void LayerMatrix()
+    {
+        foreach (string side in new[] { "Hero", "Enemy" })
+            foreach (string other in new[] { side, "Bullet" + side, "Bullet" + side + "Curve" })
+                EngineHost.IgnoreLayerCollision("Bullet" + side, other);
+        EngineHost.IgnoreLayerCollision("BulletHeroCurve", "Hero");
     }
 
     static T Lobbed<T>(string name) where T : BaseBullet
@@ -387,13 +397,14 @@ public static class Host
         return go;
     }
 
-    /// <summary>A co-op enemy that stands still and holds fire (no aim mask).</summary>
+    /// <summary>A co-op enemy that stands still and holds fire (no aim mask), its muzzle 2 ahead.</summary>
     public static GameObject CoopEnemyTank(GameObject go)
     {
         CoopEnemy(go).AddComponent<Rigidbody>();
         EnemyCoop e = go.AddComponent<EnemyCoop>();
         e.moveForce = 0;
-        e.spawnerBulletTransform = go.transform;
+        e.bulletPrefab = coopBullet;
+        Turret(e, ahead: 2);
         return go;
     }
 
@@ -401,7 +412,8 @@ public static class Host
     public static void RegisterCoop(Action arenaExtras = null)
     {
         coopFx = Asset("Fx");
-        coopBullet = Asset("Bullet").AddComponent<BaseBullet>();
+        LayerMatrix();
+        coopBullet = BulletAsset<Bullet>("Bullet");
         coopEnemyA = Asset("EnemyA", g => CoopEnemyTank(g));
         coopEnemyB = Asset("EnemyB", g => CoopEnemyTank(g));
         Asset("Healthy", g =>
@@ -448,14 +460,13 @@ public static class Host
         bot.agent = go.AddComponent<NavMeshAgent>();
         bot.agent.enabled = false;
         var animator = go.AddComponent<Animator>();
-        GameObject tower = Go("Tower", go.transform), gun = Go("Gun", tower.transform);
-        Go("Muzzle", gun.transform);
+        Transform gun = Turret(hero);
         foreach (HeroTank tank in new HeroTank[] { hero, bot })
         {
             tank.isHero = true;
             tank.countHealth = 10;
-            tank.tankTowerObject = tower;
-            tank.spawnerBulletTransform = gun.transform;
+            tank.tankTowerObject = hero.tankTowerObject;
+            tank.spawnerBulletTransform = gun;
             tank.bulletPrefab = tank.bulletPrefabTriple = tank.bulletPrefabPower = coopBullet;
             tank.checkHit1 = tank.checkHit2 = go.transform;
             tank.Set("animator", animator);

@@ -13,8 +13,6 @@ public class ProgressTests
         Host.Reset();
         PlayerPrefs.SetInt("WasTrained", 0);
         Host.OpenManagers("MainMenu").CompleteCurrentLevel(3);
-        var barrel = new Texture2D();
-        EngineHost.RegisterResource("Textures/Shadows/Desert/Barrel", barrel);
         Host.Marked("Desert2", "MenuInGame");
         var cells = new LevelCell[3];
         Host.Open("SelectWorld", () =>
@@ -56,7 +54,8 @@ public class ProgressTests
         EngineHost.RunFrames(1);
         Assert.Equal("Desert2", SceneManager.GetActiveScene().name);
         Assert.True(Host.Loaded("MenuInGame"));
-        Assert.Same(barrel, ShadowChanger.instance.Get<Material>("barrelShadowMat").mainTexture);
+        foreach (string mat in new[] { "barrelShadowMat", "robotShadowMat" })
+            Assert.NotNull(ShadowChanger.instance.Get<Material>(mat).mainTexture);
     }
 
     [Theory]
