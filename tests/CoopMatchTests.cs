@@ -36,6 +36,12 @@ public class CoopMatchTests
         Assert.Equal(3, GameManager.instance.enemies.Count);
         enemy.GetComponent<EnemyCoop>().ExplosionDamage(1);
         Assert.Equal(2, enemy.GetComponent<EnemyCoop>().countHealth);
+
+        // Once it sees the hero 9 ahead, its shots fly where its tower aims.
+        enemy.GetComponent<EnemyCoop>().maskWithoutEnemy = 1 << LayerMask.NameToLayer("Hero");
+        hero.transform.position = new Vector3(-20, 0, -8);
+        EngineHost.RunSeconds(3);
+        Assert.InRange(hero.countHealth, 1, 9);
     }
 
     [Fact]

@@ -60,6 +60,18 @@ public class LevelTests
         Assert.True(AllUp(Flying()));
     }
 
+    [Fact]
+    public void OnDesktopTheAxesMoveTheHeroThroughMoveJoystick()
+    {
+        Host.Reset();
+        EngineHost.SetPlatform(RuntimePlatform.WindowsPlayer);
+        HeroTank hero = Host.PlayLevel();
+        Host.Stick(typeof(MoveJoystick));
+        EngineHost.SetAxis("Horizontal", 1);
+        EngineHost.RunSeconds(1);
+        Assert.InRange(hero.transform.position.z, 4f, 5.5f);
+    }
+
     [Theory]
     [InlineData("AttackJoystickNew")]
     [InlineData("AttackJoystickAutoShoot")]

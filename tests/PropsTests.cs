@@ -100,6 +100,7 @@ public class PropsTests
         Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "Promo_1024x500.png")), File.ReadAllBytes(path));
         Assert.Contains("Call android.content.Intent.setAction(ACTION_SEND)", Debug.lines);
         Assert.Contains("Call android.content.Intent.setType(image/*)", Debug.lines);
+        Assert.Contains(Debug.lines, l => l.StartsWith("Call android.content.Intent.putExtra(EXTRA_STREAM, "));
         Assert.Contains(Debug.lines, l => l.StartsWith("Call com.unity3d.player.UnityPlayer.currentActivity.startActivity("));
     }
 }

@@ -408,7 +408,7 @@ namespace UnityEngine
     /// <summary>The host's part (what Unity itself does): scenes, resources, frames, input, device state. Not a Unity API.</summary>
     public static class EngineHost
     {
-        public static void Reset() { Engine.ResetState(); Input.Reset(); Screen.width = 1920; Screen.height = 1080; }
+        public static void Reset() { Engine.ResetState(); Input.Reset(); Screen.width = 1920; Screen.height = 1080; Application.platform = RuntimePlatform.LinuxPlayer; }
 
         public static void RegisterScene(string name, Action builder)
         {
@@ -443,6 +443,7 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] touches) { Input.touches = touches; }
         public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
         public static void SetReachability(NetworkReachability r) { Application.internetReachability = r; }
+        public static void SetPlatform(RuntimePlatform p) { Application.platform = p; }
         public static string PersistentDataPath { get { return Application.persistentDataPath; } set { Application.persistentDataPath = value; } }
         public static void SendApplicationPause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
         public static IEnumerable<GameObject> Objects { get { return Engine.LiveObjects(); } }

@@ -81,17 +81,27 @@ namespace UnityEngine
         public string text = "";
     }
 
-    /// <summary>Android's Java bridge: each call is written to Debug.Log and answers a default value or a new bridge object.</summary>
+    /// <summary>
+    /// Android's Java bridge: each call is written to Debug.Log and answers a default value or a new bridge object;
+    /// a java.io.File made with a path answers exists from the disk.
+    /// </summary>
     public class AndroidJavaObject
     {
         protected readonly string className;
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; Debug.Log("AndroidJavaObject " + className + Args(args)); }
+        readonly string filePath;
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            this.className = className;
+            if (className == "java.io.File" && args.Length == 1) filePath = args[0] as string;
+            Debug.Log("AndroidJavaObject " + className + Args(args));
+        }
         protected static string Args(object[] args) { return "(" + string.Join(", ", args) + ")"; }
         protected T Answer<T>(string kind, string method, object[] args)
         {
             Debug.Log(kind + " " + className + "." + method + Args(args));
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(className + "." + method);
             if (typeof(T) == typeof(string)) return (T)(object)method;
+            if (filePath != null && method == "exists") return (T)(object)System.IO.File.Exists(filePath);
             return default(T);
         }
         public void Call(string method, params object[] args) { Answer<object>("Call", method, args); }
