@@ -9,7 +9,7 @@ public class AimAttack : MonoBehaviour {
 
     public LayerMask maskEnemyTanksLayer;
     private Timer timer;
-    private bool pauseAim = false;
+    private volatile bool pauseAim = false;
 
     // Use this for initialization
     void Start()
@@ -23,7 +23,7 @@ public class AimAttack : MonoBehaviour {
 
         if (GameManager.hero)
         {
-            endTargetPosition = Camera.main.WorldToScreenPoint(GameManager.hero.transform.up);
+            endTargetPosition = Camera.main.WorldToScreenPoint(GameManager.hero.transform.position + GameManager.hero.transform.up);
         }
 
     }
@@ -86,6 +86,7 @@ public class AimAttack : MonoBehaviour {
     {
         endTargetPosition = touchPos;
         pauseAim = true;
+        if (timer != null) timer.Close();
         timer = new Timer(500);
         timer.Start();
         timer.Elapsed += (object sender, ElapsedEventArgs args) =>

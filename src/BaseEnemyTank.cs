@@ -74,13 +74,10 @@ public class BaseEnemyTank : BaseTank
                 targetHero.checkHit1.position.z - spawnerBulletTransform.position.z);
             Vector3 forward2 = new Vector3(targetHero.checkHit2.position.x - spawnerBulletTransform.position.x, 0,
                 targetHero.checkHit2.position.z - spawnerBulletTransform.position.z);
-            if (Physics.Raycast(spawnerBulletTransform.position, forward1, out hit, aimDistance, maskWithoutEnemy) ||
-                Physics.Raycast(spawnerBulletTransform.position, forward2, out hit, aimDistance, maskWithoutEnemy))
+            if (Physics.Raycast(spawnerBulletTransform.position, forward1, out hit, aimDistance, maskWithoutEnemy) && hit.transform.tag == "Hero" ||
+                Physics.Raycast(spawnerBulletTransform.position, forward2, out hit, aimDistance, maskWithoutEnemy) && hit.transform.tag == "Hero")
             {
-                if (hit.transform.tag == "Hero")
-                {
-                    return true;
-                }
+                return true;
             }
         }
         return false;

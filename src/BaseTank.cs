@@ -93,6 +93,7 @@ public class BaseTank : MonoBehaviour, ExplosionListener
         if (tankTowerObject)
         {
             angleTower = tankTowerObject.transform.eulerAngles.z - addedAngle;
+            startPositionTowerObject = tankTowerObject.transform.localPosition;
         }
     }
 

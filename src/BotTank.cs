@@ -216,9 +216,9 @@ public class BotTank : HeroTank
 
     void Update()
     {
-        // The turret re-aims here only when the closest target changes. Continuous aiming happens
-        // in Shooting.
-        if (LookForTarget())
+        // The turret re-aims here only when the closest target changes to another enemy. Continuous
+        // aiming happens in Shooting.
+        if (LookForTarget() && closestTarget != null)
         {
             // Aiming runs in screen space, like touch input, so CalculateAngleTower is shared with
             // the player.

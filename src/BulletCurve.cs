@@ -6,7 +6,7 @@ public class BulletCurve : BaseBullet
 {
     public GameObject explosionPrefab;
     private Vector3 finishPosition;
-    private bool waitDestroy = false;
+    protected bool waitDestroy = false;
     protected Coroutine fly;
 
     public float speed = 6f;
@@ -61,7 +61,7 @@ public class BulletCurve : BaseBullet
                     currentTank = tanks[i];
                 }
             }
-            currentTank.TakeDamage(damage, this);
+            if (currentTank) currentTank.TakeDamage(damage, this);
         }
 
         EndMoveToPosition();

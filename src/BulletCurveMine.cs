@@ -19,6 +19,7 @@ public class BulletCurveMine : BulletCurve
 
     public override void EndMoveToPosition()
     {
+        waitDestroy = true;
         GameObject mine = Instantiate(minePrefab);
         mine.transform.parent = null;
         mine.transform.rotation = Quaternion.identity;

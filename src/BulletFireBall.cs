@@ -62,7 +62,7 @@ public class BulletFireBall : BaseBullet
                     currentTank = tanks[i];
                 }
             }
-            currentTank.TakeDamage(damage, this);
+            if (currentTank) currentTank.TakeDamage(damage, this);
             Boom();
         }
         else

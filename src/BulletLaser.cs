@@ -33,7 +33,7 @@ public class BulletLaser : BaseBullet
                     currentTank = tanks[i];
                 }
             }
-            currentTank.TakeDamage(damage, this);
+            if (currentTank) currentTank.TakeDamage(damage, this);
         }
 
         gameObject.GetComponent<BoxCollider>().enabled = false;

@@ -15,7 +15,7 @@ public class BulletPower : Bullet
                     currentTank = tanks[i];
                 }
             }
-            currentTank.TakeDamage(damage, this);
+            if (currentTank) currentTank.TakeDamage(damage, this);
             Destroy(gameObject);
         }
         else

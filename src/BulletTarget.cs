@@ -79,7 +79,7 @@ public class BulletTarget : BaseBullet
                     currentTank = tanks[i];
                 }
             }
-            currentTank.TakeDamage(damage, this);
+            if (currentTank) currentTank.TakeDamage(damage, this);
         }
 
         LifeEnd();

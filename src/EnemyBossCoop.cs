@@ -37,10 +37,9 @@ public class EnemyBossCoop : BaseEnemyTank
 
         foreach (var hero in Heros)
         {
-            // The scan stops at the first destroyed hero, so any heroes after it are not
-            // considered this frame.
+            // A destroyed hero is skipped; the heroes after it are still considered.
             if (hero == null)
-                break;
+                continue;
 
             // Keeps the nearest hero and switches only when another hero is strictly closer.
             if (targetHero == null || Vector3.Distance(transform.position, targetHero.transform.position) > Vector3.Distance(transform.position, hero.transform.position))

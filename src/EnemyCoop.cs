@@ -29,10 +29,9 @@ public class EnemyCoop : BaseEnemyTank
 
         foreach (var hero in Heros)
         {
-            // The scan stops at the first destroyed or inactive hero, so any heroes after it are
-            // skipped this frame.
+            // A destroyed or inactive hero is skipped; the heroes after it are still considered.
             if (hero == null || !hero.gameObject.activeSelf)
-                break;
+                continue;
 
             // Retargets when the current target is deactivated, or when this hero is strictly
             // closer.

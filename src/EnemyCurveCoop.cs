@@ -35,10 +35,9 @@ public class EnemyCurveCoop : EnemyTank2
 
         foreach (var hero in Heros)
         {
-            // The scan stops at the first destroyed or inactive hero, so later heroes are skipped
-            // this frame.
+            // A destroyed or inactive hero is skipped; the heroes after it are still considered.
             if (hero == null || !hero.gameObject.activeSelf)
-                break;
+                continue;
 
             // Retargets when the current target is inactive, or when this hero is strictly closer.
             if (targetHero == null || !targetHero.gameObject.activeSelf || Vector3.Distance(transform.position, targetHero.transform.position) > Vector3.Distance(transform.position, hero.transform.position))

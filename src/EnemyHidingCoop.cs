@@ -30,10 +30,9 @@ public class EnemyHidingCoop : EnemyHiding
     {
         foreach (var hero in Heros)
         {
-            // The scan stops at the first destroyed or inactive hero, so later heroes are skipped
-            // this frame.
+            // A destroyed or inactive hero is skipped; the heroes after it are still considered.
             if (hero == null || !hero.gameObject.activeSelf)
-                break;
+                continue;
 
             if (targetHero == null || !targetHero.gameObject.activeSelf || Vector3.Distance(transform.position, targetHero.transform.position) > Vector3.Distance(transform.position, hero.transform.position))
                 targetHero = hero.GetComponent<HeroTank>();
@@ -126,6 +125,14 @@ public class EnemyHidingCoop : EnemyHiding
 
     public override void TakeDamage(int damage, BaseBullet bullet)
     {
+        if (animator)
+        {
+            // Damage is ignored unless the owner's animator is in Walk or Idle, so every copy
+            // follows the owner's decision.
+            if (!animator.GetCurrentAnimatorStateInfo(0).IsName("Walk") && !animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"))
+                return;
+        }
+
         // Only the owner broadcasts damage.
         if (view.isMine)
             view.RPC("NeedDamage", PhotonTargets.All, damage);
@@ -134,15 +141,12 @@ public class EnemyHidingCoop : EnemyHiding
     [PunRPC]
     private void NeedDamage(int damage)
     {
-        if (animator)
-        {
-            // Damage is ignored unless this copy's own animator is in Walk or Idle. Each receiving
-            // client checks its own animator.
-            if (!animator.GetCurrentAnimatorStateInfo(0).IsName("Walk") && !animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"))
-                return;
-        }
-
+        // EnemyHiding would check this copy's own animator again; without it for the call, every
+        // copy applies the damage the owner decided.
+        Animator ownAnimator = animator;
+        animator = null;
         base.TakeDamage(damage, null);
+        animator = ownAnimator;
     }
 
     public override void CalculateAngleTower(Vector2 touchPos, bool needShoot = false)

@@ -42,10 +42,8 @@ public class EnemyTank : BaseTank
             RaycastHit hit;
             Vector3 dir1 = new Vector3(target.checkHit1.position.x - spawnerBulletTransform.position.x, 0, target.checkHit1.position.z - spawnerBulletTransform.position.z);
             Vector3 dir2 = new Vector3(target.checkHit2.position.x - spawnerBulletTransform.position.x, 0, target.checkHit2.position.z - spawnerBulletTransform.position.z);
-            if (Physics.Raycast(spawnerBulletTransform.position, dir1, out hit, 100, maskWithoutEnemy) || Physics.Raycast(spawnerBulletTransform.position, dir2, out hit, 100, maskWithoutEnemy))
-            {
-                if (hit.transform.tag == "Hero")return true;
-            }
+            if (Physics.Raycast(spawnerBulletTransform.position, dir1, out hit, 100, maskWithoutEnemy) && hit.transform.tag == "Hero")return true;
+            if (Physics.Raycast(spawnerBulletTransform.position, dir2, out hit, 100, maskWithoutEnemy) && hit.transform.tag == "Hero")return true;
         }
 
         return false;

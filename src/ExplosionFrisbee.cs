@@ -12,7 +12,7 @@ public class ExplosionFrisbee : MonoBehaviour {
         foreach (var item in bullets)
         {
             index++;
-            item.transform.Rotate(0, 360 / bullets.Length * index, 0);
+            item.transform.Rotate(0, 360f / bullets.Length * index, 0);
             item.transform.SetParent(null);
             item.SetLayer(true);
         }

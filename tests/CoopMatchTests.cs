@@ -44,6 +44,24 @@ public class CoopMatchTests
         Assert.InRange(hero.countHealth, 1, 9);
     }
 
+    [Theory]
+    [InlineData(typeof(EnemyCoop))]
+    [InlineData(typeof(EnemyHidingCoop))]
+    [InlineData(typeof(EnemyBossCoop))]
+    [InlineData(typeof(EnemyTurelCoop))]
+    [InlineData(typeof(EnemyCurveCoop))]
+    public void CoopEnemiesTurnToTheOtherHeroWhenTheFirstIsGone(System.Type type)
+    {
+        Host.Reset();
+        GameObject enemy = null;
+        HeroCoop hero = Host.Match(true, () => enemy = Host.CoopEnemyTank(Host.Go("Enemy", at: new Vector3(0, 0, 25)), type)), partner = Host.Partner();
+        EngineHost.RunFrames(1);
+        Assert.Same(hero, enemy.GetComponent<BaseEnemyTank>().Get<HeroTank>("targetHero"));
+        Object.Destroy(hero.gameObject);
+        EngineHost.RunFrames(2);
+        Assert.Same(partner, enemy.GetComponent<BaseEnemyTank>().Get<HeroTank>("targetHero"));
+    }
+
     [Fact]
     public void SpawnerPicksEnemiesByItsChancesWithTheirDelaysAndStopsAtItsMaximum()
     {
@@ -227,6 +245,13 @@ public class CoopMatchTests
         Assert.Same(visible.transform, bot.Get<Transform>("closestTarget"));
         EngineHost.RunSeconds(3);
         Assert.InRange(visible.GetComponent<EnemyCoop>().countHealth, 0, 2);
+
+        // With no enemy left in its range the bot has no target, and goes on.
+        bot.Set("attackRange", 1f);
+        Debug.lines.Clear();
+        EngineHost.RunFrames(2);
+        Assert.Null(bot.Get<Transform>("closestTarget"));
+        Assert.DoesNotContain(Debug.lines, l => l.StartsWith("NullReferenceException"));
 
         hero.transform.position = new Vector3(30, 0, 0);
         EngineHost.RunSeconds(12);

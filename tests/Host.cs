@@ -397,11 +397,11 @@ public static class Host
         return go;
     }
 
-    /// <summary>A co-op enemy that stands still and holds fire (no aim mask), its muzzle 2 ahead.</summary>
-    public static GameObject CoopEnemyTank(GameObject go)
+    /// <summary>A co-op enemy (EnemyCoop unless another type is given) that stands still and holds fire (no aim mask), its muzzle 2 ahead.</summary>
+    public static GameObject CoopEnemyTank(GameObject go, Type type = null)
     {
         CoopEnemy(go).AddComponent<Rigidbody>();
-        EnemyCoop e = go.AddComponent<EnemyCoop>();
+        var e = (BaseEnemyTank)go.AddComponent(type ?? typeof(EnemyCoop));
         e.moveForce = 0;
         e.bulletPrefab = coopBullet;
         Turret(e, ahead: 2);

@@ -149,6 +149,19 @@ public class LevelTests
     }
 
     [Fact]
+    public void AShotKicksTheTowerBackAndItReturnsToItsPlace()
+    {
+        Host.Reset();
+        HeroTank hero = Host.PlayLevel(() => UnityEngine.Object.FindObjectOfType<HeroTank>().tankTowerObject.transform.localPosition = new Vector3(0, 0.3f, 0));
+        Transform tower = hero.tankTowerObject.transform;
+        hero.CalculateAngleTower((Vector2)Host.OnScreen(hero.transform.position) + new Vector2(0, 200), true);
+        EngineHost.RunFrames(2);
+        Assert.InRange(Vector3.Distance(new Vector3(0, 0.3f, 0), tower.localPosition), 0.03f, 0.1f);
+        EngineHost.RunSeconds(0.5f);
+        Assert.InRange(Vector3.Distance(new Vector3(0, 0.3f, 0), tower.localPosition), 0, 0.02f);
+    }
+
+    [Fact]
     public void BouncingBulletBouncesOnceAndIsGoneAtTheSecondWall()
     {
         Host.Reset();
@@ -233,6 +246,23 @@ public class LevelTests
         Assert.Equal(1, Host.Count("Bullet"));
         EngineHost.RunSeconds(0.2f);
         Assert.Equal(2, Host.Count("Bullet"));
+    }
+
+    [Theory]
+    [InlineData(typeof(EnemyTank))]
+    [InlineData(typeof(EnemyTank1))]
+    public void EnemyFiresWhenAWallHidesOnlyOneOfTheHerosCheckPoints(Type type)
+    {
+        Host.Reset();
+        Host.PlayLevel(() =>
+        {
+            HeroTank hero = UnityEngine.Object.FindObjectOfType<HeroTank>();
+            hero.checkHit1 = Host.Go("CheckHit1", hero, at: new Vector3(3, 0, 0)).transform;
+            Host.LevelEnemy(type, new Vector3(0, 0, 14));
+            Host.Go("Wall", tag: "Wall", at: new Vector3(1.7f, 0, 6)).Box<BoxCollider>();
+        });
+        EngineHost.RunSeconds(1);
+        Assert.True(Host.Count("Bullet") > 0);
     }
 
     [Fact]
