@@ -50,6 +50,7 @@ public class Healthy : MonoBehaviour
                     {
                         int genHealth = Mathf.Min((int)((giveHealthPercent / 100f) * bot.maxCountHealth), bot.maxCountHealth - bot.countHealth);
                         bot.TakeDamage(-genHealth, null);
+                        view.TransferOwnership(PhotonNetwork.player);
                         PhotonNetwork.Destroy(gameObject);
                     }
                 }

@@ -17,7 +17,8 @@ public class SelectLevel : MonoBehaviour
     {
         if (LevelProgressManager.instance)
         {
-            LevelProgressManager.instance.PlayCurrentlevel();
+            LevelProgressManager.instance.currentLevelIndex = number - 1;
+            LevelProgressManager.instance.PlayCurrentLevel();
         }
     }
 

@@ -50,7 +50,7 @@ public class SoundManager : MonoBehaviour
             StopBackgroundMusic();
             bgMusicSource.clip = menusBackgroundMusic;
         }
-        if (!bgMusicSource.isPlaying)
+        if (!bgMusicSource.isPlaying && OthersManager.instance.info.isMusic)
         {
             bgMusicSource.Play();
             bgMusicSource.volume = 1;

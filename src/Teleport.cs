@@ -23,7 +23,6 @@ public class Teleport : MonoBehaviour
             if (!ignoreTrigger)
             {
                 TeleportIn(col);
-                if (linkTeleport) linkTeleport.TeleportOut();
             }
             ignoreTrigger = false;
         }
@@ -47,6 +46,7 @@ public class Teleport : MonoBehaviour
             }
 
             col.gameObject.transform.position = new Vector3(linkTeleport.transform.position.x, col.gameObject.transform.position.y, linkTeleport.transform.position.z);
+            linkTeleport.TeleportOut();
             if (GameManager.instance.botTank && col.gameObject != GameManager.instance.botTank.gameObject)
             {
                 GameManager.instance.botTank.SetTeleportPosition(transform.position);

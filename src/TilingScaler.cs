@@ -24,7 +24,7 @@ public class TilingScaler : MonoBehaviour
                 x = tilingX;
                 y = tilingY;
             }
-            GetComponent<Renderer>().material = new Material(mtrl);
+            if (GetComponent<Renderer>().sharedMaterial == mtrl) GetComponent<Renderer>().material = new Material(mtrl);
             GetComponent<Renderer>().sharedMaterial.mainTextureScale = new Vector2(transform.localScale.x / x, transform.localScale.y / y);
         }
     }

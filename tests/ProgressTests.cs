@@ -60,17 +60,17 @@ public class ProgressTests
 
     [Theory]
     [InlineData("ClickBack", "SelectWorld")]
-    [InlineData("OpenLevel", "Snow5")]
-    public void SelectLevelGoesBackOrPlaysTheCurrentLevel(string click, string scene)
+    [InlineData("OpenLevel", "Snow3")]
+    public void SelectLevelGoesBackOrPlaysTheChosenLevel(string click, string scene)
     {
         Host.Reset();
         var progress = Host.OpenManagers("MainMenu");
         progress.currentWorldIndex = 2;
         progress.currentLevelIndex = 4;
-        Host.Marked("SelectWorld", "Snow5", "MenuInGame");
+        Host.Marked("SelectWorld", "Snow3", "MenuInGame");
         Host.Open("SelectLevel", () => Host.Go("SelectLevel").AddComponent<SelectLevel>());
         var select = Object.FindObjectOfType<SelectLevel>();
-        if (click == "ClickBack") select.ClickBack(); else select.OpenLevel(5);
+        if (click == "ClickBack") select.ClickBack(); else select.OpenLevel(3);
         EngineHost.RunFrames(1);
         Assert.Equal(scene, SceneManager.GetActiveScene().name);
         Assert.Equal(click == "OpenLevel", Host.Loaded("MenuInGame"));

@@ -48,6 +48,14 @@ public class PropsTests
         EngineHost.RunSeconds(1);
         StepOffAndOn(hero, b.transform.position);
         Assert.Equal(new Vector3(0, 0, -3), hero.transform.position);
+
+        // An entry refused during the cooldown (the second; the first may be the arrival's) leaves the link working.
+        StepOffAndOn(hero, a.transform.position);
+        StepOffAndOn(hero, a.transform.position);
+        Assert.Equal(new Vector3(0, 0, -3), hero.transform.position);
+        EngineHost.RunSeconds(1);
+        StepOffAndOn(hero, b.transform.position);
+        Assert.Equal(new Vector3(0, 0, -3), hero.transform.position);
     }
 
     [Fact]
