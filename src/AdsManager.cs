@@ -8,7 +8,7 @@ public class AdsManager : MonoBehaviour
 {
     public static AdsManager instance = null;
     int countGamesForFullscreenAd;
-    bool is2MinDone = true;
+    bool isCooldownDone = true;
     int lastestTypeVideoReward;
     void Awake()
     {
@@ -73,22 +73,21 @@ public class AdsManager : MonoBehaviour
         {
             // At least three rounds since the last ad and the cooldown finished. The counter keeps
             // growing while blocked.
-            if (is2MinDone && countGamesForFullscreenAd >= 3)
+            if (isCooldownDone && countGamesForFullscreenAd >= 3)
             {
                 Heyzap.HZInterstitialAd.Show();
                 Debug.Log("Show Interstitial Ad");
                 countGamesForFullscreenAd = 0;
-                is2MinDone = false;
+                isCooldownDone = false;
 
-                // The cooldown is 60 seconds, whatever the method name says.
-                Invoke("Done2Mins", 60f);
+                Invoke("CooldownDone", 60f);
             }
         }
     }
 
-    void Done2Mins()
+    void CooldownDone()
     {
-        is2MinDone = true;
+        isCooldownDone = true;
     }
 
     //Type 1 - 1HP, Type 2 - 1 Resurrection

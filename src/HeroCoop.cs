@@ -39,12 +39,12 @@ public class HeroCoop : HeroTank
             if (!enemy)
                 break;
 
-            Vector3 currentEnemyPos = spawnerBulletTransform.position;
+            Vector3 startPos = spawnerBulletTransform.position;
             Vector3 realEnemyPos = enemy.transform.position;
-            realEnemyPos.y = currentEnemyPos.y;
+            realEnemyPos.y = startPos.y;
 
 
-            bool isTankExists = IsRayCastEnemyTank(currentEnemyPos, realEnemyPos);
+            bool isTankExists = IsRayCastEnemyTank(startPos, realEnemyPos);
             if(isTankExists)
             {
                 if(closerEnemyPos == Vector3.zero)

@@ -104,8 +104,8 @@ public class SpawnCoop : BaseTank
     {
         ++enemiesSpawned;
 
-        GameObject prefabRessurectionFx = Instantiate(prefabSpawnFx, position, prefabSpawnFx.transform.rotation);
-        Destroy(prefabRessurectionFx, 1f);
+        GameObject spawnFx = Instantiate(prefabSpawnFx, position, prefabSpawnFx.transform.rotation);
+        Destroy(spawnFx, 1f);
     }
 
     public override void TakeDamage(int damage, BaseBullet bullet)

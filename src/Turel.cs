@@ -10,23 +10,23 @@ public class Turel : BaseEnemyTank
     {
         isSpawner1 = !isSpawner1;
 
-        Transform transform = spawnerBulletTransform;
+        Transform spawner = spawnerBulletTransform;
         if (isSpawner1)
         {
-            transform = spawnerBulletTransform2;
+            spawner = spawnerBulletTransform2;
             PlayShotAnimation2();
         }
         else
         {
             try
             {
-                transform.GetComponentInChildren<ParticleSystem>().Play();
+                spawner.GetComponentInChildren<ParticleSystem>().Play();
             }
             catch { }
             PlayShotAnimation();
         }
 
-        BaseBullet bullet = Instantiate(bulletPrefab, transform.position, transform.rotation);
+        BaseBullet bullet = Instantiate(bulletPrefab, spawner.position, spawner.rotation);
 
         bullet.SetLayer(isHero);
         bullet.Shoot(position);

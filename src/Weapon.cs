@@ -110,8 +110,8 @@ public class Weapon : MonoBehaviour
 
     private void OnDestroy()
     {
-        GameObject prefabPickUpFx = Instantiate(this.prefabPickUpFx, transform.position, this.prefabPickUpFx.transform.rotation);
-        Destroy(prefabPickUpFx, 1.5f);
+        GameObject pickUpFx = Instantiate(prefabPickUpFx, transform.position, prefabPickUpFx.transform.rotation);
+        Destroy(pickUpFx, 1.5f);
     }
 
 }
