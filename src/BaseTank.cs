@@ -336,8 +336,8 @@ public class BaseTank : MonoBehaviour, ExplosionListener
     /// </summary>
     public void TowerKickBack()
     {
-        float angle3 = (tankTowerObject.transform.localEulerAngles.z + startAngleTowerObject) / 180 * Mathf.PI;
-        Vector3 returnPos = new Vector3(Mathf.Sin(angle3) * 0.1f, -Mathf.Cos(angle3) * 0.1f, 0);
+        float angle = (tankTowerObject.transform.localEulerAngles.z + startAngleTowerObject) / 180 * Mathf.PI;
+        Vector3 returnPos = new Vector3(Mathf.Sin(angle) * 0.1f, -Mathf.Cos(angle) * 0.1f, 0);
         StartCoroutine(TowerKickBack(startPositionTowerObject, startPositionTowerObject + returnPos, 0.07f));
     }
 

@@ -26,21 +26,21 @@ public class BulletFireBall : BaseBullet
     public override void Shoot(Vector3 position)
     {
         Vector3 direction = position - transform.position;
-        Vector3 vector3 = new Vector3(0f, height, 0);
+        Vector3 force = new Vector3(0f, height, 0);
         float distance = Vector3.Distance(transform.position, position);
 
         if (Mathf.Abs(direction.x) > Mathf.Abs(direction.z))
         {
-            vector3.x = Mathf.Sign(direction.x);
-            vector3.z = direction.z / Mathf.Abs(direction.x);
+            force.x = Mathf.Sign(direction.x);
+            force.z = direction.z / Mathf.Abs(direction.x);
         }
         else
         {
-            vector3.z = Mathf.Sign(direction.z);
-            vector3.x = direction.x / Mathf.Abs(direction.z);
+            force.z = Mathf.Sign(direction.z);
+            force.x = direction.x / Mathf.Abs(direction.z);
         }
-        vector3 *= speed * distance * vector3.y;
-        GetComponent<Rigidbody>().AddForce(vector3);           
+        force *= speed * distance * force.y;
+        GetComponent<Rigidbody>().AddForce(force);           
     }
 
     private void FixedUpdate()

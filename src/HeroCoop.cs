@@ -278,9 +278,9 @@ public class HeroCoop : HeroTank
             if (needShoot)
             {
                 Vector2 myPosition = Camera.main.WorldToScreenPoint(transform.position);
-                var a = touchPos - myPosition;
+                var subtraction = touchPos - myPosition;
 
-                view.RPC(nameof(NeedShoot), PhotonTargets.All, a);
+                view.RPC(nameof(NeedShoot), PhotonTargets.All, subtraction);
             }
             else
             {

@@ -47,8 +47,8 @@ public class LeaderboardUpdater : MonoBehaviour {
             {
                 if (lb.scores[i].userID == PlayGamesPlatform.Instance.GetUserId())
                 {
-                    int num = 0;
-                    for (int j = i - 3; j < i + 2; j ++, num++)
+                    int row = 0;
+                    for (int j = i - 3; j < i + 2; j ++, row++)
                     {
                         if (j < 0)
                         {
@@ -60,10 +60,10 @@ public class LeaderboardUpdater : MonoBehaviour {
                         }
 
                         IUserProfile found = FindUser(users, lb.scores[j].userID);
-                        leaderboardUnits[num].gameObject.SetActive(true);
-                        leaderboardUnits[num].Place.text = lb.scores[j].rank.ToString();
-                        leaderboardUnits[num].Name.text = found != null ? found.userName : "**unk_" + lb.scores[j].userID + "**";
-                        leaderboardUnits[num].Score.text = lb.scores[j].formattedValue;
+                        leaderboardUnits[row].gameObject.SetActive(true);
+                        leaderboardUnits[row].Place.text = lb.scores[j].rank.ToString();
+                        leaderboardUnits[row].Name.text = found != null ? found.userName : "**unk_" + lb.scores[j].userID + "**";
+                        leaderboardUnits[row].Score.text = lb.scores[j].formattedValue;
                     }
                     break;
                 }

@@ -112,18 +112,18 @@ public class MenuInGame : MonoBehaviour
                 MenuInGame.RefreshBulletIcon2P = RefreshIconBullet2P;
 
            
-                    GameObject[] temp = GameObject.FindGameObjectsWithTag("Enemy");
+                    GameObject[] enemyObjects = GameObject.FindGameObjectsWithTag("Enemy");
 
                     if (GameManager.instance)
                     {
                         GameManager.instance.enemies.Clear();
 
-                        foreach (GameObject tempEnemy in temp)
+                        foreach (GameObject enemyObject in enemyObjects)
                         {
-                            if (!tempEnemy)
+                            if (!enemyObject)
                                 return;
 
-                            GameManager.instance.IncreaseEnemyTanks(tempEnemy.GetComponent<BaseTank>());
+                            GameManager.instance.IncreaseEnemyTanks(enemyObject.GetComponent<BaseTank>());
                         }
                     }
                 

@@ -162,17 +162,17 @@ public class ResurrectionCoop : MonoBehaviour
 
     private void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
     {
-        float Time1 = timeBeforeDeath;
-        float Time2 = currentTime;
+        float syncedTimeBeforeDeath = timeBeforeDeath;
+        float syncedCurrentTime = currentTime;
 
 
-        stream.Serialize(ref Time1);
-        stream.Serialize(ref Time2);
+        stream.Serialize(ref syncedTimeBeforeDeath);
+        stream.Serialize(ref syncedCurrentTime);
 
         if (stream.isReading)
         {
-            timeBeforeDeath = Time1;
-            currentTime = Time2;
+            timeBeforeDeath = syncedTimeBeforeDeath;
+            currentTime = syncedCurrentTime;
         }
     }
 
