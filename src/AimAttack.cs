@@ -74,7 +74,7 @@ public class AimAttack : MonoBehaviour {
     private bool IsRayCastEnemyTank(Vector3 startPos, Vector3 endPos)
     {
         RaycastHit hit;
-        Physics.Raycast(startPos, endPos - startPos, out hit, 100, (int)maskEnemyTanksLayer);
+        Physics.Raycast(startPos, endPos - startPos, out hit, 100, maskEnemyTanksLayer);
         if (hit.transform && hit.transform.tag == "Enemy")
         {
             return true;

@@ -24,7 +24,7 @@ public class AttackJoystick : BaseJoystick {
         isMoved = true;
 
         Vector3 posOnScreen = Camera.main.WorldToScreenPoint(heroTank.transform.position);
-        heroTank.CalculateAngleTower((Vector2)(posOnScreen + centerJoystick.rectTransform.localPosition), false);
+        heroTank.CalculateAngleTower(posOnScreen + centerJoystick.rectTransform.localPosition, false);
 
         RefreshTransformAim(axis);
     }
@@ -36,11 +36,11 @@ public class AttackJoystick : BaseJoystick {
             Vector3 posOnScreen = Camera.main.WorldToScreenPoint(heroTank.transform.position);
             if (heroTank.typeBullet == HeroTank.TypeBullets.Curve || heroTank.typeBullet == HeroTank.TypeBullets.FireBall)
             {
-                heroTank.CalculateAngleTower((Vector2)Camera.main.WorldToScreenPoint(heroTank.transformAim2.position), true);
+                heroTank.CalculateAngleTower(Camera.main.WorldToScreenPoint(heroTank.transformAim2.position), true);
             }
             else
             {
-                heroTank.CalculateAngleTower((Vector2)(posOnScreen + pos), true);
+                heroTank.CalculateAngleTower(posOnScreen + pos, true);
             }
         }
     }

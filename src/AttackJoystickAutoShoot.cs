@@ -30,11 +30,11 @@ public class AttackJoystickAutoShoot : AttackJoystick {
         Vector3 posOnScreen = Camera.main.WorldToScreenPoint(heroTank.transform.position);
         if (heroTank.typeBullet == HeroTank.TypeBullets.Curve || heroTank.typeBullet == HeroTank.TypeBullets.FireBall)
         {
-            heroTank.CalculateAngleTower((Vector2)Camera.main.WorldToScreenPoint(heroTank.transformAim2.position), true);
+            heroTank.CalculateAngleTower(Camera.main.WorldToScreenPoint(heroTank.transformAim2.position), true);
         }
         else
         {
-            heroTank.CalculateAngleTower((Vector2)(posOnScreen + lastPos), true);
+            heroTank.CalculateAngleTower(posOnScreen + lastPos, true);
         }
         Invoke("Shoot", 0.5f);
     }

@@ -66,7 +66,7 @@ public class BaseBullet : MonoBehaviour
     {
         if (GameManager.instance && GameManager.instance.prefabEffectNormalDamage)
         {
-            GameObject curEff = (GameObject)Instantiate(GameManager.instance.prefabEffectNormalDamage, transform.position, Quaternion.identity);
+            GameObject curEff = Instantiate(GameManager.instance.prefabEffectNormalDamage, transform.position, Quaternion.identity);
             // Each wall-hit effect is removed after 1 second.
             Destroy(curEff, 1f);
         }

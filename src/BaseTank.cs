@@ -336,7 +336,7 @@ public class BaseTank : MonoBehaviour, ExplosionListener
     /// </summary>
     public void TowerKickBack()
     {
-        float angle = (tankTowerObject.transform.localEulerAngles.z + startAngleTowerObject) / 180 * Mathf.PI;
+        float angle = (tankTowerObject.transform.localEulerAngles.z + startAngleTowerObject) * Mathf.Deg2Rad;
         Vector3 returnPos = new Vector3(Mathf.Sin(angle) * 0.1f, -Mathf.Cos(angle) * 0.1f, 0);
         StartCoroutine(TowerKickBack(startPositionTowerObject, startPositionTowerObject + returnPos, 0.07f));
     }

@@ -479,7 +479,7 @@ public class BotTank : HeroTank
             }
             if (GameManager.instance)
             {
-                GameObject eftDead = (GameObject)Instantiate(GameManager.instance.prefabEffectDead, transform.position, GameManager.instance.prefabEffectDead.transform.rotation);
+                GameObject eftDead = Instantiate(GameManager.instance.prefabEffectDead, transform.position, GameManager.instance.prefabEffectDead.transform.rotation);
                 // The effect keeps the prefab's height instead of the tank's.
                 eftDead.transform.position = new Vector3(eftDead.transform.position.x, GameManager.instance.prefabEffectDead.transform.position.y, eftDead.transform.position.z);
                 if (SoundManager.instance)

@@ -92,7 +92,7 @@ public class Bullet : BaseBullet
         // The hit effect spawns on every collision, including tanks and the final wall.
         if (individualPrefabHitWall)
         {
-            GameObject eftDamage = (GameObject)Instantiate(individualPrefabHitWall, transform.position, Quaternion.identity);
+            GameObject eftDamage = Instantiate(individualPrefabHitWall, transform.position, Quaternion.identity);
             Destroy(eftDamage, 1f);
         }
         else

@@ -123,6 +123,6 @@ public class GameManager : MonoBehaviour {
     public void AddStickmanRagdoll(Vector3 pos)
     {
         pos.y += 1;
-        StickmanRagdoll r = (StickmanRagdoll)Instantiate(prefabStickmanRagdoll, pos, Quaternion.identity);
+        Instantiate(prefabStickmanRagdoll, pos, Quaternion.identity);
     }
 }

@@ -168,7 +168,7 @@ public class HeroCoop : HeroTank
             var bot = gameObject.GetComponent<BotTank>();
 
             bot.enabled = true;
-            (bot).countHealth = countHealth;
+            bot.countHealth = countHealth;
             bot.NewWeapon(typeBullet, countBulletsIndependent, reloadDuration);
             enabled = false;
         }
@@ -293,7 +293,7 @@ public class HeroCoop : HeroTank
     [PunRPC]
     private void NeedShoot(Vector2 sub)
     {
-        angleTower = Mathf.Atan2(sub.y, sub.x) * (180 / Mathf.PI) - 90;
+        angleTower = Mathf.Atan2(sub.y, sub.x) * Mathf.Rad2Deg - 90;
 
         UpdateTowerRotation();
         Shoot(Vector2.zero);

@@ -69,8 +69,6 @@ public class SelectWorld : MonoBehaviour
         LevelProgressManager.instance.currentWorldIndex = newIndex;
 
         HideAllPanelsLevels();
-        if (LevelProgressManager.instance)
-            LevelProgressManager.instance.currentWorldIndex = LevelProgressManager.instance.currentWorldIndex;
         if (needAnimation)
             StartCoroutine(MoveCameraTo(cameraPositions[LevelProgressManager.instance.currentWorldIndex]));
         else
