@@ -1,4 +1,7 @@
-using System; using UnityEngine; using UnityEngine.UI; using UnityEngine.SceneManagement;
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 
 public class MenuInGame : MonoBehaviour
 {

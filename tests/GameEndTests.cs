@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// How a level ends: win, game over, the in-game menu, ads and analytics (jobs 15, 16, 18, 19).
+// How a level ends: win, game over, the in-game menu, ads and analytics.
 public class GameEndTests
 {
     static BaseTank enemy;

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Playing a level: controls, weapons, enemies, damage (jobs 11 to 14).
+// Playing a level: controls, weapons, enemies, damage.
 public class LevelTests
 {
     static readonly Vector2 Center = new Vector2(200, 200);

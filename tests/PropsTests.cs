@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Level props and sharing (jobs 17 and 20).
+// Level props and sharing.
 public class PropsTests
 {
     static void StepOffAndOn(HeroTank hero, Vector3 pad)
